@@ -1,0 +1,37 @@
+using BibliotekaTuringa;
+using System.Windows;
+using System.Windows.Controls;
+using System.Xml.Serialization;
+
+namespace TuringWPF
+{
+    /// <summary>
+    /// Interaction logic for MainWindow.xaml
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        Turing t;
+        public MainWindow()
+        {
+            InitializeComponent();
+            // Runs in the constructor, so the tape and program files are read from relative paths
+            // before the window shows; a load failure stops the window from opening.
+            t = Turing.Load("taśma.txt","program.txt");
+            t.PolecenieWykonane += polecenieWykonane;
+            
+        }
+
+        private void polecenieWykonane(object? sender, Turing.PolecenieWykonaneEventArgs e)
+        {
+            // Adds one list entry per executed instruction, in execution order.
+            lb.Items.Add(e.ToString());
+        }
+
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            t.WykonajProgram();
+            // Writes the state only after the whole program has run.
+            t.ZapiszStanMaszyny("wynik.txt");
+        }
+    }
+}
