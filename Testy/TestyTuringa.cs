@@ -72,6 +72,17 @@ namespace Testy
         }
 
         [Fact]
+        public void KonstruktorOdrzucaBłędneKomórkiTaśmy()
+        {
+            foreach (string taśma in new[] { "IOLI", "IOiI", "IO1I" })
+            {
+                var błąd = Assert.Throws<TuringException>(() => new Turing(taśma.ToCharArray(), 'a', 0, przykładowyProgram));
+                Assert.Equal("Niepoprawna taśma", błąd.Message);
+                Assert.Equal("Niepoprawny symbol na taśmie", Assert.IsType<TuringException>(błąd.InnerException).Message);
+            }
+        }
+
+        [Fact]
         public void ParsujZapisTaśmyCzytaGłowicęIOdrzucaRuchy()
         {
             var (taśma, stan, położenie) = Turing.ParsujZapisTaśmy("IOIaI");

@@ -39,7 +39,14 @@ namespace BibliotekaTuringa
 			}
 		}
 
-		public static void SprawdźTaśmę(char[] taśma) { }
+		public static void SprawdźTaśmę(char[] taśma)
+		{
+			foreach (char komórka in taśma)
+			{
+				// A cell is an uppercase letter other than the move symbols.
+				if (!char.IsUpper(komórka) || komórka == 'L' || komórka == 'R') throw new TuringException("Niepoprawny symbol na taśmie");
+			}
+		}
 
 		public static (char[] taśma, char stanGłowicy, int położenieGłowicy) ParsujZapisTaśmy(string zapisTaśmy)
 		{
