@@ -20,16 +20,16 @@ namespace Testy
             return folder;
         }
 
-        static (int kod, string[] wyjście) uruchomKonsolę(string folder, params string[] argumenty)
+        static (int kod, string[] wyjście, string błędy) uruchomKonsolę(string folder, params string[] argumenty)
         {
             var start = new ProcessStartInfo("dotnet") { WorkingDirectory = folder, RedirectStandardOutput = true, RedirectStandardError = true, StandardOutputEncoding = Encoding.UTF8 };
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "MaszynaTuringa.dll"));
             foreach (string argument in argumenty) start.ArgumentList.Add(argument);
             using Process proces = Process.Start(start)!;
             string wyjście = proces.StandardOutput.ReadToEnd();
-            proces.StandardError.ReadToEnd();
+            string błędy = proces.StandardError.ReadToEnd();
             proces.WaitForExit();
-            return (proces.ExitCode, wyjście.Split('\n', StringSplitOptions.RemoveEmptyEntries));
+            return (proces.ExitCode, wyjście.Split('\n', StringSplitOptions.RemoveEmptyEntries), błędy);
         }
 
         [Fact]
@@ -40,7 +40,7 @@ namespace Testy
             File.WriteAllLines(program, przykładowyProgram);
             File.WriteAllText(taśma, "IOIaI");
 
-            var (kod, wyjście) = uruchomKonsolę(folder, program, taśma);
+            var (kod, wyjście, _) = uruchomKonsolę(folder, program, taśma);
 
             Assert.Equal(0, kod);
             string[] oczekiwane = new[] { program, taśma }.Concat(krokiPrzykładu).Append("Historia stanów:").Concat(krokiPrzykładu).ToArray();
@@ -51,10 +51,11 @@ namespace Testy
         [Fact]
         public void KonsolaOdrzucaZłąLiczbęArgumentów()
         {
-            var (kod, wyjście) = uruchomKonsolę(nowyFolder(), "program.txt");
+            var (kod, wyjście, błędy) = uruchomKonsolę(nowyFolder(), "program.txt");
 
             Assert.Equal(1, kod);
             Assert.Equal(new[] { "program.txt" }, wyjście);
+            Assert.Equal("Niewłaściwa liczba argumentów linii komend", błędy.Trim());
         }
 
         [Fact]
