@@ -131,6 +131,11 @@ namespace Testy
 
             Assert.Equal(krokiPrzykładu, zgłoszone);
             Assert.Equal(krokiPrzykładu, maszyna.HistoriaStanów);
+
+            // A step off the left end stops the run; the state letter goes before the first cell.
+            var zLewegoKońca = new Turing("IO".ToCharArray(), 'a', 0, new[] { "aILb" });
+            zLewegoKońca.WykonajProgram();
+            Assert.Equal(new[] { "bIO" }, zLewegoKońca.HistoriaStanów);
         }
     }
 }

@@ -121,8 +121,9 @@ namespace BibliotekaTuringa
 			{
 				StringBuilder stanMaszyny = new StringBuilder(new string(this.taśma));
 				// Writes the same format that ParsujZapisTaśmy reads: the state letter goes in
-				// front of the cell under the head.
-				stanMaszyny.Insert(this.położenieGłowicy, char.ToLower(this.stanGłowicy));
+				// front of the cell under the head, or of the first cell once the head has left the
+				// tape on the left.
+				stanMaszyny.Insert(Math.Max(0, this.położenieGłowicy), char.ToLower(this.stanGłowicy));
 				System.IO.File.WriteAllText(ścieżkaPliku, stanMaszyny.ToString());
 			}
 			catch (Exception ex)
@@ -270,7 +271,7 @@ namespace BibliotekaTuringa
 			public override string ToString()
 			{
 				StringBuilder stanaMaszyny = new StringBuilder(new string(Taśma));
-				stanaMaszyny.Insert(PołożenieGłowicy, char.ToLower(StanGłowicy));
+				stanaMaszyny.Insert(Math.Max(0, PołożenieGłowicy), char.ToLower(StanGłowicy));
 				return stanaMaszyny.ToString();
 			}
 		}
