@@ -231,7 +231,7 @@ namespace BibliotekaTuringa
 			this.HistoriaStanów.Clear();
 			// The history handler is attached only for this run and removed afterwards, so steps
 			// fired outside a run are not recorded.
-			this.PolecenieWykonane += zbierajHistorięStanow;
+			this.PolecenieWykonane += zbierajHistorięStanów;
 			string? linia;
 			// The loop stops only when no line matches. A program that never reaches that point
 			// never returns.
@@ -240,10 +240,10 @@ namespace BibliotekaTuringa
 				this.wykonajWłaściwąLinięProgramu(linia);
 				this.onPolecenieWykonane();
 			}
-			this.PolecenieWykonane -= zbierajHistorięStanow;
+			this.PolecenieWykonane -= zbierajHistorięStanów;
 		}
 
-		private void zbierajHistorięStanow(object? sender, PolecenieWykonaneEventArgs e)
+		private void zbierajHistorięStanów(object? sender, PolecenieWykonaneEventArgs e)
 		{
 			HistoriaStanów.Add(e.ToString());
 		}
@@ -270,9 +270,9 @@ namespace BibliotekaTuringa
 			public string TaśmaAsString { get { return new string(Taśma); } }
 			public override string ToString()
 			{
-				StringBuilder stanaMaszyny = new StringBuilder(new string(Taśma));
-				stanaMaszyny.Insert(Math.Max(0, PołożenieGłowicy), char.ToLower(StanGłowicy));
-				return stanaMaszyny.ToString();
+				StringBuilder stanMaszyny = new StringBuilder(new string(Taśma));
+				stanMaszyny.Insert(Math.Max(0, PołożenieGłowicy), char.ToLower(StanGłowicy));
+				return stanMaszyny.ToString();
 			}
 		}
 	}
