@@ -30,8 +30,7 @@ namespace BibliotekaTuringa
 		{
 			try
 			{
-				string[] zawartoscPliku = System.IO.File.ReadAllLines(ścieżkaPlikuProgramu);
-				return zawartoscPliku;
+				return System.IO.File.ReadAllLines(ścieżkaPlikuProgramu);
 			}
 			catch (Exception ex)
 			{
@@ -72,9 +71,7 @@ namespace BibliotekaTuringa
 				}
 			}
 
-			char[] taśma = znaki.ToArray();
-
-			return (taśma, stanGłowicy, położenieGłowicy);
+			return (znaki.ToArray(), stanGłowicy, położenieGłowicy);
 		}
 
 		public static bool SprawdźStanGłowicy(char stanGłowicy, int położenieGłowicy, int długośćTaśmy)
@@ -171,9 +168,7 @@ namespace BibliotekaTuringa
 
 			string[] program = CzytajProgram(ścieżkaProgramu);
 
-			Turing maszyna = new Turing(taśma, stanGłowicy, położenieGłowicy, program);
-
-			return maszyna;
+			return new Turing(taśma, stanGłowicy, położenieGłowicy, program);
 		}
 
 		private string? znajdźWłaściwąLinięProgramu()
