@@ -1,7 +1,6 @@
 using BibliotekaTuringa;
 using System.Windows;
 using System.Windows.Controls;
-using System.Xml.Serialization;
 
 namespace TuringWPF
 {
@@ -10,14 +9,14 @@ namespace TuringWPF
     /// </summary>
     public partial class MainWindow : Window
     {
-        Turing t;
+        Turing maszyna;
         public MainWindow()
         {
             InitializeComponent();
             // Runs in the constructor, so the tape and program files are read from relative paths
             // before the window shows; a load failure stops the window from opening.
-            t = Turing.Load("taśma.txt","program.txt");
-            t.PolecenieWykonane += polecenieWykonane;
+            maszyna = Turing.Load("taśma.txt","program.txt");
+            maszyna.PolecenieWykonane += polecenieWykonane;
             
         }
 
@@ -29,9 +28,9 @@ namespace TuringWPF
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            t.WykonajProgram();
+            maszyna.WykonajProgram();
             // Writes the state only after the whole program has run.
-            t.ZapiszStanMaszyny("wynik.txt");
+            maszyna.ZapiszStanMaszyny("wynik.txt");
         }
     }
 }
